@@ -47,10 +47,10 @@ namespace RalneVio.Classes
                 if (s != null && s.Kind == SpanKind.Code)
                 {
                     codeSpans.Add(s);
-                    // The @model directive's type arrives as one metacode span, not as symbols, so
-                    // it is split on dots and rebuilt as identifier and dot symbols. "A.B.C" gives
-                    // A, ".", B, ".", C at positions 0, 1, 2, 3, 4.
-                    if (s.Content == "model" && s.Next != null && s.Next.Kind == SpanKind.MetaCode)
+                    // The @model directive's type arrives in the markup span that follows, not as
+                    // symbols, so that span's first line is split on dots and rebuilt as identifier
+                    // and dot symbols. "A.B.C" gives A, ".", B, ".", C at positions 0, 1, 2, 3, 4.
+                    if (s.Content == "model" && s.Next != null && s.Next.Kind == SpanKind.Markup)
                     {
                         var def = s.Next.Content.AsCleanString();
                         var defs = def.Split('.');
