@@ -38,7 +38,7 @@ namespace RalneVio.Classes
                     string result = ParseEspressoView(cshtmlFile);
                     // ParseEspressoView returns either component elements or a single marker
                     // element, so the first tag decides which block the result goes into.
-                    if (result.StartsWith("<EspressoComponent>"))
+                    if (result.StartsWith("<EspressoComponent "))
                     {
                         sb.Append(result);
                     }
@@ -106,7 +106,7 @@ namespace RalneVio.Classes
 
                         if (startPosition > -1)
                         {
-                            urlStartPosition = cshtmlString.IndexOf(@"""", startPosition);
+                            urlStartPosition = cshtmlString.IndexOf(@"""", startPosition) + 1;
                         }
                     }
                     else
@@ -120,7 +120,7 @@ namespace RalneVio.Classes
 
                         // A single quote before the first double quote means the URL is
                         // single-quoted, possibly wrapping a Url.Content call.
-                        if (sQuote < dQuote)
+                        if (sQuote > -1 && sQuote < dQuote)
                         {
                             if (cshtmlString.Substring(sQuote + 1, @"@Url.Content(""".Length) == @"@Url.Content(""")
                             {
@@ -170,7 +170,7 @@ namespace RalneVio.Classes
                             else if (postPos == -1)
                                 isGetMethod = true;
 
-                            urlStartPosition = cshtmlString.IndexOf(@"""", startPosition);
+                            urlStartPosition = cshtmlString.IndexOf(@"""", startPosition) + 1;
 
                             if (!isGetMethod)
                                 startPosition = cshtmlString.IndexOf(@"CallWebApi(", startPosition + @"CallWebApi(".Length);

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using RalneVio.Classes;
+using Xunit;
+
+namespace RalneVio.Tests
+{
+    public class EspressoViewParserTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "views-" + Guid.NewGuid().ToString("N"));
+
+        public EspressoViewParserTests()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Inventory"));
+            Write("Customers.cshtml", "@model Espresso.Models.Customer\n<div id=\"customers\"></div>\n<script>\n" +
+                "    var customerKeys = { customer: getSessionValue(\"Customer\"), branch: branchCode, operator: op };\n" +
+                "    BindDataTo('#customers', '@Url.Content(\"~/api/Customer/GetList\")', \"Customer\" + getSessionValue(\"Customer\"), customerKeys, true);\n</script>\n");
+            Write(Path.Combine("Inventory", "Stock.cshtml"), "<div id=\"stock\"></div>\n<script>\n" +
+                "    var stockKeys = { warehouse: warehouse, stockCode: stockCode };\n" +
+                "    BindDataTo(\"#stock\", \"/api/Inventory/GetStock\", \"Stock\" + warehouse + stockCode, stockKeys, false);\n</script>\n");
+            Write("CustomerList.cshtml", "<ul id=\"list\"></ul>\n<script>\n    var dataKey = \"CustomerList\";\n" +
+                "    var urltoCall = \"/api/Customer/List\";\n    loadList(urltoCall, dataKey);\n</script>\n");
+            Write(Path.Combine("Inventory", "Customer.cshtml"), "<form id=\"customer\"></form>\n<script>\n" +
+                "    function save() { CallWebApi(\"/api/Customer/Save\", \"Customer\", saveKeys, 'post', saved); }\n" +
+                "    function load() { CallWebApi(\"/api/Customer/Get\", \"Customer\" + getSessionValue(\"Customer\"), loadKeys, 'get', show); }\n</script>\n");
+            Write("Orders.cshtml", "<div id=\"orders\"></div>\n<script>\n    BindDataTo(\"#orders\", \"GetOrders\", orderKey, orderKeys, false);\n</script>\n");
+        }
+
+        private void Write(string name, string content)
+        {
+            File.WriteAllText(Path.Combine(folder, name), content);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        private static string[] Component(XElement report, string name)
+        {
+            var component = report.Elements("EspressoComponent").Single(x => (string)x.Attribute("Name") == name);
+            return component.Elements().Select(x => x.Name.LocalName + ":" + x.Value).ToArray();
+        }
+
+        [Fact]
+        public void ParseAllViewsInFolderReportsComponentsAndFailures()
+        {
+            var parser = new EspressoViewParser();
+            var progress = new List<int>();
+            parser.NotifyProgress += args => progress.Add(args.CurrentProgress);
+
+            var report = XElement.Parse(parser.ParseAllViewsInFolder(folder));
+
+            Assert.Equal(new[] { "DataUrl:~/api/Customer/GetList", "DataKey: \"Customer\" + getSessionValue(\"Customer\")", "KeyField:Customer", "KeyField:Branch" },
+                Component(report, "Customers"));
+            Assert.Equal(new[] { "DataUrl:/api/Inventory/GetStock", "DataKey: \"Stock\" +getSessionValue(\"Warehouse\")+getSessionValue(\"StockCode\")", "KeyField:Warehouse", "KeyField:StockCode" },
+                Component(report, "Stock"));
+            Assert.Equal(new[] { "DataUrl:/api/Customer/List", "DataKey:\"CustomerList\"" }, Component(report, "CustomerList"));
+            Assert.Equal(new[] { "DataUrl:/api/Customer/Get", "DataKey: \"Customer\" + getSessionValue(\"Customer\")", "KeyField:Customer" },
+                Component(report, "Customer"));
+            Assert.Equal(4, report.Elements("EspressoComponent").Count());
+            Assert.Equal("FailedParsing", report.Elements().Last().Name.LocalName);
+            Assert.Equal("<FailedParsing><EspressoInvalidUrl Name=\"Orders\" /></FailedParsing>", report.Elements().Last().ToString(SaveOptions.DisableFormatting));
+            Assert.Equal(new[] { 2000, 4000, 6000, 8000, 10000 }, progress);
+        }
+
+        [Fact]
+        public void ParseEspressoViewResolvesAnOfflineDataKey()
+        {
+            Write("Offline.cshtml", "<script>\n    var offlineData = \"Orders\" + getSessionValue(\"Customer\");\n" +
+                "    BindDataTo(\"#orders\", \"/api/Order/List\", offlineData, null, false);\n</script>\n");
+
+            Assert.Equal("<EspressoComponent Name=\"Offline\"><DataUrl>/api/Order/List</DataUrl><DataKey>\"Orders\" + getSessionValue(\"Customer\")</DataKey>" +
+                "<KeyField>Customer</KeyField></EspressoComponent>", new EspressoViewParser().ParseEspressoView(Path.Combine(folder, "Offline.cshtml")));
+        }
+    }
+}
