@@ -208,7 +208,7 @@ namespace RalneVio.Classes
             result.AppendFormat("\tusing (Html.EspressoBeginDisplayGroup('{0}', '{1}'))\r\n\t{{\r\n", Name, Description);
             foreach (var member in Members)
             {
-                result.AppendFormat("\t\tHtml.EspressoItemPairFor(m => m.{0}))\r\n", member);
+                result.AppendFormat("\t\tHtml.EspressoItemPairFor(m => m.{0})\r\n", member);
 
             }
             result.Append("\t}\r\n\r\n");

@@ -26,9 +26,9 @@ namespace RalneVio.Tests
             Assert.Equal(new[] { "CreditLimit" }, form.Groups[1].Members);
             Assert.Equal("model Espresso.Models.Customer\r\nusing (Html.EspressoBeginDataBoundQueryForm('CustomerQuery'))\r\n{\r\n" +
                 "\tusing (Html.EspressoBeginDisplayGroup('General', 'General details'))\r\n\t{\r\n" +
-                "\t\tHtml.EspressoItemPairFor(m => m.Name))\r\n\t\tHtml.EspressoItemPairFor(m => m.Address.City))\r\n\t}\r\n\r\n" +
+                "\t\tHtml.EspressoItemPairFor(m => m.Name)\r\n\t\tHtml.EspressoItemPairFor(m => m.Address.City)\r\n\t}\r\n\r\n" +
                 "\tusing (Html.EspressoBeginDisplayGroup('Credit', 'Credit control'))\r\n\t{\r\n" +
-                "\t\tHtml.EspressoItemPairFor(m => m.CreditLimit))\r\n\t}\r\n\r\n}", form.ToString());
+                "\t\tHtml.EspressoItemPairFor(m => m.CreditLimit)\r\n\t}\r\n\r\n}", form.ToString());
         }
 
         [Fact]
