@@ -83,7 +83,6 @@ namespace RalneVio.Classes
                 // Default closing delimiter for a URL written as '@Url.Content("...")'; branches
                 // below narrow it to a plain double or single quote.
                 string endQuote = @""")'";
-                List<string> keyFieldsMapped = new List<string>();
 
                 string cshtmlString = File.ReadAllText(Filename);
                 bool moreToParse = true;
@@ -94,6 +93,7 @@ namespace RalneVio.Classes
                     // ends parsing of this file.
                     moreToParse = false;
                     int urlStartPosition = 0;
+                    List<string> keyFieldsMapped = new List<string>();
 
                     int oldStartPosition = startPosition;
                     // BindDataTo calls take priority; "var urltoCall =" and CallWebApi are only

@@ -76,5 +76,19 @@ namespace RalneVio.Tests
             Assert.Equal("<EspressoComponent Name=\"Offline\"><DataUrl>/api/Order/List</DataUrl><DataKey>\"Orders\" + getSessionValue(\"Customer\")</DataKey>" +
                 "<KeyField>Customer</KeyField></EspressoComponent>", new EspressoViewParser().ParseEspressoView(Path.Combine(folder, "Offline.cshtml")));
         }
+
+        [Fact]
+        public void EachDataCallListsOnlyItsOwnKeyFields()
+        {
+            Write("Bins.cshtml", "<script>\n    var binKeys = { warehouse: warehouse, bin: binCode };\n" +
+                "    BindDataTo(\"#bins\", \"/api/Inventory/GetBins\", \"Bins\" + warehouse + binCode, binKeys, false);\n" +
+                "    var shelfKeys = { shelf: shelfCode };\n" +
+                "    BindDataTo(\"#shelves\", \"/api/Inventory/GetShelves\", \"Shelves\" + shelfCode, shelfKeys, false);\n</script>\n");
+
+            var report = XElement.Parse("<r>" + new EspressoViewParser().ParseEspressoView(Path.Combine(folder, "Bins.cshtml")) + "</r>");
+
+            Assert.Equal(new[] { "Warehouse", "BinCode", "Bin" }, report.Elements().First().Elements("KeyField").Select(x => x.Value));
+            Assert.Equal(new[] { "ShelfCode", "Shelf" }, report.Elements().Last().Elements("KeyField").Select(x => x.Value));
+        }
     }
 }
