@@ -46,5 +46,28 @@ namespace RalneVio.Tests
             Assert.Equal("x", tokenizer.Next().Value);
             Assert.Throws<Exception>(() => tokenizer.Next());
         }
+
+        [Fact]
+        public void ResetReadsTheTextAgainFromLineOne()
+        {
+            var tokenizer = new Tokenizer("total = price;\n  * 1.15;");
+            Func<string[]> read = () =>
+            {
+                var tokens = new System.Collections.Generic.List<string>();
+                while (tokenizer.HasNext())
+                {
+                    var token = tokenizer.Next();
+                    tokens.Add(token.Value + "@" + token.LineNumber + ":" + token.StartIndex);
+                }
+                return tokens.ToArray();
+            };
+
+            var first = read();
+            tokenizer.Reset();
+
+            Assert.Equal("total@1:0", first[0]);
+            Assert.Equal("*@2:2", first.Single(x => x.StartsWith("*")));
+            Assert.Equal(first, read());
+        }
     }
 }

@@ -164,8 +164,7 @@ namespace RalneVio.Classes.Tokenizer
 
         public bool HasNext()
         {
-            // Once false, this stays false; Reset also sets it false, so a reset tokenizer yields
-            // nothing more.
+            // Once false, this stays false until Reset.
             return _hasNext ? _hasNext = _index < _content.Length : false;
         }
 
@@ -216,8 +215,9 @@ namespace RalneVio.Classes.Tokenizer
 
         public void Reset()
         {
-            _index = 0;
-            _hasNext = false;
+            _lineNumber = 1;
+            _lineIndex = _index = 0;
+            _hasNext = true;
         }
         
         public IEnumerable<Token> Tokens()
