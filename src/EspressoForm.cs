@@ -145,8 +145,10 @@ namespace RalneVio.Classes
                         // becomes "Address.City". Text that does not match is kept as it is.
                         var fieldName = Regex.Replace(lambdaText, @"^(\w+)=>\1\.((\w+\.)*\w+)", "$2");
 
-                        // A field that comes before any display group leaves currentGroup null
-                        // here.
+                        // A field that comes before any display group gets a group with no name
+                        // or description, so it is not lost.
+                        if (currentGroup == null)
+                            currentGroup = new EspressoGroup(result, null, null);
                         currentGroup.Members.Add(fieldName);
 
                         // Continues after the lambda's ")" so its contents are not scanned again.

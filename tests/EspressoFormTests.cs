@@ -32,6 +32,18 @@ namespace RalneVio.Tests
         }
 
         [Fact]
+        public void GetFormKeepsAFieldBeforeAnyDisplayGroup()
+        {
+            var form = EspressoForm.GetForm("@model Espresso.Models.Customer\n@using (Html.EspressoBeginDataBoundQueryForm(\"Q\"))\n{\n" +
+                "    @Html.EspressoDisplayItemPairFor(m => m.Customer)\n    @using (Html.EspressoBeginDisplayGroup(\"General\", \"General details\"))\n    {\n" +
+                "        @Html.EspressoDisplayItemPairFor(m => m.Name)\n    }\n}\n");
+
+            Assert.Equal(new string[] { null, "General" }, form.Groups.Select(x => x.Name));
+            Assert.Equal(new[] { "Customer" }, form.Groups[0].Members);
+            Assert.Equal(new[] { "Name" }, form.Groups[1].Members);
+        }
+
+        [Fact]
         public void GetFormWithoutQueryFormKeepsTheModelName()
         {
             var form = EspressoForm.GetForm("@model Espresso.Models.Order\n<div>@Model.OrderNumber</div>\n@using (Html.BeginForm()) { }\n");
