@@ -36,6 +36,18 @@ namespace RalneVio.Tests
             Assert.Equal("var a=0,b=!0;function add(e){var i=a+e;return i}", script.ToString());
         }
 
+        [Theory]
+        [InlineData("for (var i = 0; i < 2; i++) a.pop();", "for(var i=0;i<2;i++)a.pop();")]
+        [InlineData("var a = \"it\\'s\";", "var a='it\\'s';")]
+        [InlineData("var o = {a: 1}\nfoo();", "var o={a:1};foo();")]
+        [InlineData("var x = a / b / c;", "var x=a/b/c;")]
+        public void MinifyKeepsWhatTheScriptMeans(string javascript, string expected)
+        {
+            JsErrors errors;
+
+            Assert.Equal(expected, JavaScript.Minify(javascript, out errors, false, true, false).ToString());
+        }
+
         [Fact]
         public void UnbalancedBracketsStopMinify()
         {
@@ -49,6 +61,7 @@ namespace RalneVio.Tests
         [Theory]
         [InlineData("a(b];", "Unmatched oppening bracket (")]
         [InlineData("a);", "Unmatched closing bracket )")]
+        [InlineData("}a", "Unmatched closing bracket }")]
         public void MismatchedBracketsAreErrors(string script, string error)
         {
             Assert.Equal(error, Assert.Single(JavaScript.Validate(script).Errors));

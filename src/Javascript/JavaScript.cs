@@ -109,7 +109,8 @@ namespace RalneVio.Classes.Javascript
         /// <summary>
         /// Walks back from a closing bracket link inside its own clause. BuildExpressions adds
         /// opener, inner clause and closer to the same list, so the opener sits one slot before the
-        /// closer. If that slot holds the inner clause, it sits two slots before.
+        /// closer. If that slot holds a clause, it is the nearest link before it: a for header
+        /// split at ";" leaves several clauses there.
         /// </summary>
         private static JsLink GetMatchingBracket(JsLink link)
         {
@@ -126,7 +127,7 @@ namespace RalneVio.Classes.Javascript
             }
             else
             {
-                return (JsLink)clause.Expressions[index - 1];
+                return clause.Expressions.Take(index).OfType<JsLink>().Last();
             }
         }
 
@@ -184,7 +185,7 @@ namespace RalneVio.Classes.Javascript
                             // literal, followed by a name gets a ";".
                             if (!(prev.Clause == prev.Function && !string.IsNullOrEmpty(prev.Function.Name)) &&
                                 !(ClauseKeywords.Contains(prev.Clause.First.Value)) &&
-                                !(prev.Clause.First.Prev.Value == "else"))
+                                !(prev.Clause.First.Prev != null && prev.Clause.First.Prev.Value == "else"))
                             {
                                 if (jsParseOptions.FixWarnings)
                                 {
@@ -631,7 +632,9 @@ namespace RalneVio.Classes.Javascript
                 MultiLineComment = new CommentToken("/*", "*/"),
                 SpecialTokens = new List<SpecialToken>
                 {
-                    new SpecialToken("regex", TokenType.Text | TokenType.Symbol, @"/(\\.|[^\n/\\])+/"),
+                    // A regex literal cannot follow a name, number or closing bracket, save a
+                    // keyword such as return; a "/" there is a division.
+                    new SpecialToken("regex", TokenType.Text | TokenType.Symbol, @"(?:(?<![\w\$\)\]]\s*)|(?<=\b(?:return|typeof|case|throw|in|void|delete|yield|else)\s*))/(\\.|[^\n/\\])+/"),
                     new SpecialToken("num", TokenType.Number, @"0x[a-f0-9]+|(\d+(\.\d*)?|\.\d+)(e[+-]?\d+)?"),
                     new SpecialToken("inc", TokenType.Symbol, @"\+\+|--"),
                     new SpecialToken("variable", TokenType.Text, @"[a-z\$_][\w\$_]*")
@@ -656,6 +659,12 @@ namespace RalneVio.Classes.Javascript
 
             var errors = new JsErrors();
             MatchBrackets(tokens, errors);
+
+            // As in Minify, a tree is not built from unbalanced brackets.
+            if (errors.Errors.Any())
+            {
+                return errors;
+            }
 
             var queue = tokens.ToQueue();
             var prev = default(JsLink);

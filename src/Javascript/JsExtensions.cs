@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using System.Collections.Generic;
 
@@ -18,11 +19,11 @@ namespace RalneVio.Classes.Javascript
         {
             var output = value;
             // Only double-quoted literals are rewritten; the escaped inner quotes are unescaped
-            // and single quotes are escaped.
+            // and single quotes not already escaped are escaped.
             if (value.StartsWith("\""))
             {
                 value = value.Substring(1, value.Length - 2);
-                output = "'" + value.Replace("\\\"", "\"").Replace("'", "\\'") + "'";
+                output = "'" + Regex.Replace(value.Replace("\\\"", "\""), @"\\.|'", m => m.Value == "'" ? "\\'" : m.Value) + "'";
             }
             return output;
         }
