@@ -31,6 +31,15 @@ namespace RalneVio.Tests
         }
 
         [Fact]
+        public void AMultiLineCommentMayCloseRightAfterANewline()
+        {
+            var tokens = new Tokenizer("/* one\n*/ b", new TokenizerOptions { MultiLineComment = new CommentToken("/*", "*/") }).Tokens().ToList();
+
+            Assert.Equal(new[] { "/* one\n*/", " ", "b" }, tokens.Select(x => x.Value));
+            Assert.Equal(TokenType.Comment, tokens[0].Type);
+        }
+
+        [Fact]
         public void WithoutCommentOptionsSlashesAreSymbols()
         {
             var tokens = new Tokenizer("a // b").Tokens().Where(x => x.Type.IsNot(TokenType.WhiteSpace)).Select(x => x.Value);

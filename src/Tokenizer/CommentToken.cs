@@ -28,9 +28,7 @@ namespace RalneVio.Classes.Tokenizer
         }
 
         public static string RegexEscape(string value) {
-            // Escapes only + * . and ?; other regex metacharacters in a delimiter pass through
-            // unchanged.
-            return Regex.Replace(value, @"([\+\*\.\?])", @"\$1");
+            return Regex.Escape(value);
         }
 
     }

@@ -13,7 +13,7 @@ namespace RalneVio.Classes.Tokenizer
     {
         #region Regex Variables
         // Pull out all of the whitespace by themselves
-        private const string WhiteRegex = @"(?<ws>([^\S\r\n]+|(?<line>\r?\n)))";
+        private const string WhiteRegex = @"(?<ws>([^\S\r\n]+|(?<line>\r?\n|\r)))";
         // Break up numbers and decimals
         private const string NumberRegex = @"(?<num>(?<dbl>\d*\.)?\d+)";
         // Grab strings inside "" by themselves
@@ -129,7 +129,7 @@ namespace RalneVio.Classes.Tokenizer
                     options.MultiLineComment.Start +
                     @"(?:(?:.|\s)(?!" +
                     options.MultiLineComment.End +
-                    @"|\Z))*.?" +
+                    @"|\Z))*(?:.|\s)?" +
                     @"(?:" + options.MultiLineComment.End + @"|\Z))|";
             }
             // Drops the trailing "|" and closes the group, then adds its own "|" so the whitespace
