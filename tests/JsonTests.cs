@@ -36,8 +36,37 @@ namespace RalneVio.Tests
             var json = Json.Parse("[1, [\"x\"], {}]");
 
             Assert.Equal("[1,[\"x\"],{}]", json.ToJson());
-            Assert.Equal("<List array=\"Y\"><Row value=\"Y\">1</Row><Row array=\"Y\"><Item>x</Item></Row><Row /></List>",
+            Assert.Equal("<List array=\"Y\"><Row value=\"Y\">1</Row><Row array=\"Y\"><Item>x</Item></Row><Row object=\"Y\" /></List>",
                 Json.XmlFromJson("List", json, "Row").ToString(SaveOptions.DisableFormatting));
+        }
+
+        [Fact]
+        public void EmptyArraysEmptyObjectsAndAnyNameSurviveXml()
+        {
+            var json = "{\"a\":[[]],\"b\":{},\"c\":[{}],\"first name\":1,\"2nd\":[\"x\"]}";
+
+            var xml = Json.XmlFromJson("R", Json.Parse(json));
+
+            Assert.Equal("{\"R\":" + json + "}", Json.JsonFromXml(xml).ToJson());
+        }
+
+        [Fact]
+        public void NumbersAreReadInvariantlyAndBeyondInt()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                dynamic values = Json.Parse("{\"price\": 2.5, \"id\": 12345678901, \"delta\": -3}").Dynamic;
+
+                Assert.Equal(2.5, (double)values.price.Value());
+                Assert.Equal(12345678901L, (long)values.id.Value());
+                Assert.Equal(-3, (int)values.delta.Value());
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]

@@ -16,7 +16,7 @@ namespace RalneVio.Classes.Json
 
         /// <summary>
         /// Each child becomes an element named name. Nested arrays are marked array="Y", and their
-        /// own items use the default "Item" name.
+        /// own items use the default "Item" name. Empty objects are marked object="Y".
         /// </summary>
         public IEnumerable<XElement> GetElements(string name = "Item")
         {
@@ -43,7 +43,9 @@ namespace RalneVio.Classes.Json
                 var obj = child as JsonObject;
                 if (obj != null)
                 {
-                    elements.Add(new XElement(name, obj.GetElements()));
+                    var element = new XElement(name, obj.GetElements());
+                    if (!obj.Children.Any()) element.SetAttributeValue("object", "Y");
+                    elements.Add(element);
                 }
             }
             return elements;

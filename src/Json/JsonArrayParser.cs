@@ -52,8 +52,8 @@ namespace RalneVio.Classes.Json
         }
 
         /// <summary>
-        /// Elements without children are values. Elements marked array="Y" are nested arrays;
-        /// anything else is an object.
+        /// Elements without children are values, unless marked array="Y" or object="Y". Elements
+        /// marked array="Y" are nested arrays; anything else is an object.
         /// </summary>
         public static JsonArray Parse(XElement[] xmls)
         {
@@ -61,7 +61,7 @@ namespace RalneVio.Classes.Json
             foreach (var xml in xmls)
             {
                 IJson temp;
-                if (!xml.HasElements)
+                if (!xml.HasElements && xml.Attribute("array") == null && xml.Attribute("object") == null)
                 {
                     temp = JsonValueParser.Parse(xml);
                 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 using RalneVio.Classes.Tokenizer;
 
@@ -60,11 +61,11 @@ namespace RalneVio.Classes.Json
             {
                 IJson value;
                 // The array attribute takes priority; an array element with no children still
-                // becomes an array rather than a value.
+                // becomes an array rather than a value, as an object="Y" element becomes an object.
                 if (e.Attribute("array") != null && e.Attribute("array").Value == "Y")
                 {
                     value = JsonArrayParser.Parse(e.Elements().ToArray());
-                } else if (e.HasElements)
+                } else if (e.HasElements || e.Attribute("object") != null)
                 {
                     value = JsonObjectParser.Parse(e);
                 }
@@ -72,7 +73,7 @@ namespace RalneVio.Classes.Json
                 {
                     value = JsonValueParser.Parse(e);
                 }
-                var prop = new JsonProperty(e.Name.LocalName, value);
+                var prop = new JsonProperty(XmlConvert.DecodeName(e.Name.LocalName), value);
                 obj.Children[prop.Name] = prop;
             }
             return obj;

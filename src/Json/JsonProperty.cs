@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace RalneVio.Classes.Json
@@ -15,14 +17,16 @@ namespace RalneVio.Classes.Json
 
         /// <summary>
         /// Values keep their raw text and are marked value="Y" when they are literals, so the XML
-        /// parser can tell 5 from "5".
+        /// parser can tell 5 from "5". A name that is not a valid XML name is encoded, as "first
+        /// name" becomes "first_x0020_name".
         /// </summary>
         public XElement GetElement()
         {
+            var name = XmlConvert.EncodeLocalName(Name);
             var valueT = Value as JsonValue;
             if (valueT != null)
             {
-                var element = new XElement(Name, valueT.Value);
+                var element = new XElement(name, valueT.Value);
                 if (valueT.IsValue) element.SetAttributeValue("value", "Y");
                 return element;
             }
@@ -31,14 +35,17 @@ namespace RalneVio.Classes.Json
             {
                 // Array items are rendered through the property name so they can be read back as
                 // child elements of this element.
-                var element = new XElement(Name, arrayT.GetElements(Name));
+                var element = new XElement(name, arrayT.GetElements(name));
                 element.SetAttributeValue("array", "Y");
                 return element;
             }
             var objectT = Value as JsonObject;
             if (objectT != null)
             {
-                return new XElement(Name, objectT.GetElements());
+                // An empty object is marked object="Y" so it is not read back as an empty value.
+                var element = new XElement(name, objectT.GetElements());
+                if (!objectT.Children.Any()) element.SetAttributeValue("object", "Y");
+                return element;
             }
             // Only the three known IJson kinds can be written; any other implementation fails
             // here.

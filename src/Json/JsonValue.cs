@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using RalneVio.Classes.Tokenizer;
@@ -37,7 +38,8 @@ namespace RalneVio.Classes.Json
         }
 
         /// <summary>
-        /// Returns the string for quoted values and null, bool, double or int for literals.
+        /// Returns the string for quoted values and null, bool, double, int or, past the int range,
+        /// long for literals. Numbers are read in the invariant culture, as JSON writes them.
         /// </summary>
         public object CValue()
         {
@@ -58,12 +60,14 @@ namespace RalneVio.Classes.Json
                 default:
                     // The literal is re-tokenized to tell a float from an integer; "2.5" gives 2.5
                     // as a double, "7" gives 7 as an int.
-                    var type = new Tokenizer.Tokenizer(Value).Next().Type;
+                    var type = new Tokenizer.Tokenizer(Value.TrimStart('-')).Next().Type;
                     if (type.Is(TokenType.Float))
                     {
-                        return double.Parse(Value);
+                        return double.Parse(Value, CultureInfo.InvariantCulture);
                     }
-                    return int.Parse(Value);
+                    int intValue;
+                    if (int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out intValue)) return intValue;
+                    return long.Parse(Value, CultureInfo.InvariantCulture);
                 
             }
         }
@@ -98,6 +102,13 @@ namespace RalneVio.Classes.Json
                     if ((token.Type & TokenType.Number) != 0)
                     {
                         return new JsonValue(token.Value, true);
+                    }
+                    // A minus sign is a token of its own, so it is joined to the number after it.
+                    if (token.Value == "-" && (tokens.First().Type & TokenType.Number) != 0)
+                    {
+                        var number = tokens.First();
+                        tokens.RemoveAt(0);
+                        return new JsonValue("-" + number.Value, true);
                     }
                     throw new System.Exception("Unexpected value");
             }
