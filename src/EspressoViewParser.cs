@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
+using System.Xml.Linq;
 
 namespace RalneVio.Classes
 {
@@ -30,8 +31,8 @@ namespace RalneVio.Classes
 
                 int progress = 0;
                 // Progress is scaled to 10000 in total; with 400 files each step is 25. An empty
-                // folder divides by zero here.
-                int step = 10000 / Directory.GetFiles(FolderName, "*.cshtml", SearchOption.AllDirectories).Length;
+                // folder counts as one file, so it gives an empty report.
+                int step = 10000 / Math.Max(1, Directory.GetFiles(FolderName, "*.cshtml", SearchOption.AllDirectories).Length);
 
                 foreach (string cshtmlFile in Directory.GetFiles(FolderName, "*.cshtml", SearchOption.AllDirectories))
                 {
@@ -228,12 +229,11 @@ namespace RalneVio.Classes
                             {
                                 int ixdKey = cshtmlString.IndexOf(",", ixDQuote2 + endQuote.Length + 1);
                                 // The data key is the text between the comma after the URL and the
-                                // next comma. Anything after a "//" is cut, keeping the "//"
-                                // itself so a later step can strip it.
+                                // next comma. A "//" comment and anything after it is cut.
                                 dataKey = cshtmlString.Substring(ixDQuote2 + endQuote.Length + 1, ixdKey - (ixDQuote2 + endQuote.Length) - 1);
                                 if (dataKey.IndexOf("//") > -1)
                                 {
-                                    dataKey = dataKey.Remove(dataKey.IndexOf("//") + 2);
+                                    dataKey = dataKey.Remove(dataKey.IndexOf("//"));
                                 }
                                 
 
@@ -285,11 +285,18 @@ namespace RalneVio.Classes
                             }
                             else
                             {
-                                // In the non-standard layout the data key comes from the file's
-                                // first "var dataKey = ..." statement.
-                                int ixStart = cshtmlString.IndexOf("var dataKey = ") + "var dataKey = ".Length;
-                                int ixEnd = cshtmlString.IndexOf(";", ixStart);
-                                dataKey = cshtmlString.Substring(ixStart, ixEnd - ixStart);
+                                // In the non-standard layout the data key comes from the nearest
+                                // "var dataKey = ..." statement before the call, else the first one
+                                // after it. Without one the key stays empty.
+                                int ixDeclaration = cshtmlString.LastIndexOf("var dataKey = ", ixContent);
+                                if (ixDeclaration == -1)
+                                    ixDeclaration = cshtmlString.IndexOf("var dataKey = ", ixContent);
+                                if (ixDeclaration > -1)
+                                {
+                                    int ixStart = ixDeclaration + "var dataKey = ".Length;
+                                    int ixEnd = cshtmlString.IndexOf(";", ixStart);
+                                    dataKey = cshtmlString.Substring(ixStart, ixEnd - ixStart);
+                                }
                             }
 
                             // A data key of offlineData is resolved to the expression assigned to
@@ -312,7 +319,7 @@ namespace RalneVio.Classes
                                     if (dataUrl.Contains(@"/"))
                                     {
                                         espressoComponentXML.AppendFormat("<EspressoComponent Name=\"{0}\">", Path.GetFileNameWithoutExtension(Filename));
-                                        espressoComponentXML.AppendFormat("<DataUrl>{0}</DataUrl>", dataUrl);
+                                        espressoComponentXML.AppendFormat("<DataUrl>{0}</DataUrl>", new XText(dataUrl));
 
                                         string eachDataKey = dataKey;
                                         int startKeyPos = 0;
@@ -327,7 +334,7 @@ namespace RalneVio.Classes
                                             int sessionValueEnd = eachDataKey.IndexOf(@""")", sessionValueStart + @"getSessionValue(""".Length);
                                             string sessionValue = eachDataKey.Substring(sessionValueStart + @"getSessionValue(""".Length, sessionValueEnd - (sessionValueStart + @"getSessionValue(""".Length));
                                             startKeyPos = sessionValueEnd;
-                                            keyFields.AppendFormat("<KeyField>{0}</KeyField>", sessionValue);
+                                            keyFields.AppendFormat("<KeyField>{0}</KeyField>", new XText(sessionValue));
 
                                             if (keyFieldsMapped.Contains(sessionValue))
                                                 keyFieldsMapped.Remove(sessionValue);
@@ -363,7 +370,7 @@ namespace RalneVio.Classes
                                                     field = (field.Substring(0, 1)).ToUpper() + field.Remove(0, 1);
                                                     fieldsMapped.Add(ixkf, field);
                                                     dataKey = dataKey.Replace(ixkf, @"getSessionValue(""" + field + @""")");
-                                                    keyFields.AppendFormat("<KeyField>{0}</KeyField>", field);
+                                                    keyFields.AppendFormat("<KeyField>{0}</KeyField>", new XText(field));
 
                                                     if (keyFieldsMapped.Contains(field))
                                                         keyFieldsMapped.Remove(field);
@@ -371,18 +378,18 @@ namespace RalneVio.Classes
                                             }
                                         }
 
-                                        // Removes the trailing comment marker that was kept when
-                                        // the key was read.
+                                        // A key read from a declaration is cut at its last "//",
+                                        // as a key read from the call was cut above.
                                         if (dataKey.LastIndexOf("//") > -1)
                                             dataKey = dataKey.Remove(dataKey.LastIndexOf("//"));
 
-                                        espressoComponentXML.AppendFormat("<DataKey>{0}</DataKey>", dataKey);
+                                        espressoComponentXML.AppendFormat("<DataKey>{0}</DataKey>", new XText(dataKey));
 
                                         // Mapped fields not already covered by session values are
                                         // appended after the key fields taken from the data key.
                                         foreach (string keyfield in keyFieldsMapped)
                                         {
-                                            keyFields.AppendFormat("<KeyField>{0}</KeyField>", keyfield);
+                                            keyFields.AppendFormat("<KeyField>{0}</KeyField>", new XText(keyfield));
                                         }
 
                                         espressoComponentXML.Append(keyFields);

@@ -68,6 +68,39 @@ namespace RalneVio.Tests
         }
 
         [Fact]
+        public void AnEmptyFolderGivesAnEmptyReport()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Empty"));
+
+            Assert.Equal("<?xml version=\"1.0\" encoding=\"WINDOWS-1252\"?><EspressoStandardDataCalls><FailedParsing></FailedParsing></EspressoStandardDataCalls>",
+                new EspressoViewParser().ParseAllViewsInFolder(Path.Combine(folder, "Empty")));
+        }
+
+        [Fact]
+        public void EachNonStandardCallTakesTheDataKeyDeclaredForIt()
+        {
+            Write("Lists.cshtml", "<script>\n    function customers() { var dataKey = \"Customers\";\n        var urltoCall = \"/api/Customer/List\";\n        load(urltoCall, dataKey); }\n" +
+                "    function suppliers() { var dataKey = \"Suppliers\";\n        var urltoCall = \"/api/Supplier/List\";\n        load(urltoCall, dataKey); }\n</script>\n");
+            Write("NoKey.cshtml", "<script>\n    var urltoCall = \"/api/Customer/List\";\n    load(urltoCall);\n</script>\n");
+
+            var report = XElement.Parse("<r>" + new EspressoViewParser().ParseEspressoView(Path.Combine(folder, "Lists.cshtml")) + "</r>");
+
+            Assert.Equal(new[] { "\"Customers\"", "\"Suppliers\"" }, report.Elements().Select(x => x.Element("DataKey").Value));
+            Assert.Equal("<EspressoNoDataCalls Name=\"NoKey\"/>", new EspressoViewParser().ParseEspressoView(Path.Combine(folder, "NoKey.cshtml")));
+        }
+
+        [Fact]
+        public void UrlsAndKeysAreEscapedInTheReport()
+        {
+            Write("Search.cshtml", "<script>\n    BindDataTo(\"#found\", \"/api/Search?text=a&max=5\", \"<Search>\" + text, null, false);\n</script>\n");
+
+            var component = XElement.Parse(new EspressoViewParser().ParseEspressoView(Path.Combine(folder, "Search.cshtml")));
+
+            Assert.Equal("/api/Search?text=a&max=5", component.Element("DataUrl").Value);
+            Assert.Equal(" \"<Search>\" +getSessionValue(\"Text\")", component.Element("DataKey").Value);
+        }
+
+        [Fact]
         public void ParseEspressoViewResolvesAnOfflineDataKey()
         {
             Write("Offline.cshtml", "<script>\n    var offlineData = \"Orders\" + getSessionValue(\"Customer\");\n" +
