@@ -514,13 +514,13 @@ namespace RalneVio.Classes.Javascript
             var link = clause.Expressions[0] as JsLink;
             if (link != null && link.Prev != null && link.Value == "var")
             {
-                var prevClause = link.Prev.Clause.Expressions[0] as JsLink;
+                var prevFirst = link.Prev.Clause.Expressions[0] as JsLink;
 
-                if (prevClause != null && prevClause.Value == "var")
+                if (prevFirst != null && prevFirst.Value == "var")
                 {
                     var prevSemiColon = link.Prev;
                     var curClause = link.Clause;
-                    var prevCause = prevClause.Clause;
+                    var prevClause = prevFirst.Clause;
 
                     if (prevSemiColon.Value == ";")
                     {
@@ -534,8 +534,8 @@ namespace RalneVio.Classes.Javascript
 
                     foreach (var jsScoped in curClause.Expressions)
                     {
-                        jsScoped.Clause = prevCause;
-                        prevCause.Expressions.Add(jsScoped);
+                        jsScoped.Clause = prevClause;
+                        prevClause.Expressions.Add(jsScoped);
                     }
                     curClause.Clause.Expressions.Remove(curClause);
                     return true;
