@@ -218,8 +218,8 @@ namespace RalneVio.Classes
                             // key is the following argument.
                             if (ixComma > -1)
                             {
-                                string hasDataKey = cshtmlString.Substring(ixDQuote2 + endQuote.Length, ixComma - (ixDQuote2 + endQuote.Length));
-                                if (string.IsNullOrEmpty(hasDataKey.Trim()) || hasDataKey == ")" || hasDataKey == ")'")
+                                string betweenUrlAndComma = cshtmlString.Substring(ixDQuote2 + endQuote.Length, ixComma - (ixDQuote2 + endQuote.Length));
+                                if (string.IsNullOrEmpty(betweenUrlAndComma.Trim()) || betweenUrlAndComma == ")" || betweenUrlAndComma == ")'")
                                 {
                                     isStandardCallStructure = true;
                                 }
@@ -360,16 +360,16 @@ namespace RalneVio.Classes
                                                 if (ixPos == -1)
                                                     end = eachDataKey.Length;
 
-                                                string ixkf = eachDataKey.Substring(start + 1, end - start - 1);
+                                                string keyPart = eachDataKey.Substring(start + 1, end - start - 1);
 
-                                                if (!ixkf.Contains("\"") && !fieldsMapped.ContainsKey(ixkf))
+                                                if (!keyPart.Contains("\"") && !fieldsMapped.ContainsKey(keyPart))
                                                 {
-                                                    string field = ixkf.Trim();
+                                                    string field = keyPart.Trim();
                                                     // Assumes a non-empty part; an empty segment such as
                                                     // "++" would fail here.
                                                     field = (field.Substring(0, 1)).ToUpper() + field.Remove(0, 1);
-                                                    fieldsMapped.Add(ixkf, field);
-                                                    dataKey = dataKey.Replace(ixkf, @"getSessionValue(""" + field + @""")");
+                                                    fieldsMapped.Add(keyPart, field);
+                                                    dataKey = dataKey.Replace(keyPart, @"getSessionValue(""" + field + @""")");
                                                     keyFields.AppendFormat("<KeyField>{0}</KeyField>", new XText(field));
 
                                                     if (keyFieldsMapped.Contains(field))
