@@ -58,7 +58,6 @@ namespace RalneVio.Classes
         {
             try
             {
-                string errors = string.Empty;
                 XElement xmlRequest = MainDoc.Element("EspressoFunction");
                 
                 string baseAddress = string.Empty;
@@ -155,7 +154,6 @@ namespace RalneVio.Classes
         {
             try
             {
-                string errors = string.Empty;
                 XElement xmlRequest = MainDoc.Element("EspressoFunction");
 
                 string baseAddress = string.Empty;

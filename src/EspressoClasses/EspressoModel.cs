@@ -34,9 +34,7 @@ namespace RalneVio.Classes.EspressoClasses
                         this.ComponentType = (string)(InList.ComponentType.Value());
                         foreach (dynamic item in InList.Properties)
                         {
-                            dynamic name = item.Name.Value();
-                            dynamic description = item.Description.Value();
-                            this.Properties.Add(new EspressoPropertyModel() { Name = (string)name, Description = (string)description });
+                            this.Properties.Add(new EspressoPropertyModel() { Name = (string)item.Name.Value(), Description = (string)item.Description.Value() });
                         }
                     }
                 }
