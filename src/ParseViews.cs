@@ -1,8 +1,8 @@
 namespace RalneVio.Classes
 {
     /// <summary>
-    /// Handler signature raised once views have been parsed, receiving their results in the event
-    /// arguments.
+    /// Handler signature raised after each view is parsed, receiving the progress so far in the
+    /// event arguments.
     /// </summary>
     public delegate void ParseViewsDelegate(ParseViewsEventArgs _args);
 }

@@ -9,7 +9,7 @@ namespace RalneVio.Classes.Json
         Value,
 
         /// <summary>
-        /// Marks a value that is none of object, array or plain value.
+        /// Marks a member that does not exist, so there is no value to wrap.
         /// </summary>
         None
     }
