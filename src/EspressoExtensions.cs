@@ -9,14 +9,7 @@ namespace RalneVio.Classes
         /// </summary>
         public static int IndexOf<T>(this T[] items, int startIndex, Func<T, bool> predicate)
         {
-            for (int i = startIndex; i < items.Length; i++)
-            {
-                if (predicate(items[i]))
-                {
-                    return i;
-                }
-            }
-            return -1;
+            return Array.FindIndex(items, startIndex, x => predicate(x));
         }
 
         public static int IndexOf<T>(this T[] items, Func<T, bool> predicate)
