@@ -154,9 +154,7 @@ namespace RalneVio.Classes.Tokenizer
             // skipped.
             _tokenizer = new Regex(finalRegex.Args(commentRegex), RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 
-            _lineNumber = 1;
-            _lineIndex = _index = 0;
-            _hasNext = true;
+            Reset();
 
             _content = content;
             _options = options;
